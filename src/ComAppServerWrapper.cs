@@ -85,12 +85,10 @@ namespace AppServerBridge
             }
             catch (TimeoutException ex)
             {
+                // The server may have applied the delta before the reply timed out, so it is not
+                // sent again: the session is renewed and the timeout reported.
                 InicializaServer();
-                object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (data == null)
-                    return DBNull.Value;
-                else
-                    return data;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -322,17 +320,17 @@ namespace AppServerBridge
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // Transport failures do not throw here. They return 0, with the message in
-                // p_txtError and 0 as the output data.
+                // Transport failures do not throw here. They return 1, a failed login, with the
+                // message in p_txtError and 0 as the output data.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -395,13 +393,15 @@ namespace AppServerBridge
         }
 
         /// <summary>
-        /// The settings are kept for InicializaServer. The previous channel is dropped without
-        /// being closed.
+        /// The settings are kept for InicializaServer. The previous channel is aborted, which ends
+        /// its session.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             // The wrapper's Channel is taken as the only reference. A new session starts, because
             // the contract requires a session.
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>
@@ -568,15 +568,10 @@ namespace AppServerBridge
             }
             catch (TimeoutException ex)
             {
-                // Timeouts are handled like communication failures here. The statement is sent a
-                // second time after a new login.
+                // The server may have run the statement before the reply timed out, so it is not
+                // sent again: the session is renewed and the timeout reported.
                 InicializaServer();
-                object[] vPDataIN;
-                vPDataIN = (object[])pDataIN;
-                object[] data;
-                int response = com.EjecutarSQL(vPDataIN, out data, out pStError);
-                pDataOUT = data;
-                return response;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -21,23 +21,33 @@ namespace AppServerBridge.Tests
             Assert.Equal(1, recsOut);
         }
 
+        // A timeout leaves it unknown whether the server ran the call, so these log in again and
+        // report it without sending the delta or the statement a second time.
+
         [Fact]
-        public void ApplyUpdatesLogsInAgainAndRetries()
+        public void ApplyUpdatesLogsInAgainWithoutSendingTheDeltaAgain()
         {
             Login();
+            Sql("CREATE TABLE cajas (n INTEGER)");
             Restart();
             int errors;
             object owner = null;
-            Assert.Contains("no such table: nada", (string)bridge.AS_ApplyUpdates("nada", "DELETE FROM nada", 0, out errors, ref owner));
-            Assert.Equal(1, errors);
+            COMException ex = Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates("cajas", "INSERT INTO cajas VALUES (1)", 0, out errors, ref owner));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            Assert.Equal(new object[] { "0" }, Sql("SELECT count(*) FROM cajas"));
         }
 
         [Fact]
-        public void EjecutarSQLLogsInAgainAndRetries()
+        public void EjecutarSQLLogsInAgainWithoutSendingTheStatementAgain()
         {
             Login();
+            Sql("CREATE TABLE recibos (n INTEGER)");
             Restart();
-            Assert.Equal(new object[] { "1" }, Sql("SELECT 1"));
+            object data;
+            string error;
+            COMException ex = Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "INSERT INTO recibos VALUES (1)" }, out data, out error));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            Assert.Equal(new object[] { "0" }, Sql("SELECT count(*) FROM recibos"));
         }
 
         [Fact]
@@ -52,13 +62,13 @@ namespace AppServerBridge.Tests
         }
 
         [Fact]
-        public void ProgramLoginOnALostSessionGivesZeroAndTheMessage()
+        public void ProgramLoginOnALostSessionGivesOneAndTheMessage()
         {
             Login();
             Restart();
             object data;
             string error;
-            Assert.Equal(0, Login(Password, out data, out error));
+            Assert.Equal(1, Login(Password, out data, out error));
             Assert.Equal(0, data);
             Assert.False(string.IsNullOrEmpty(error));
         }
