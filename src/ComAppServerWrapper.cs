@@ -11,7 +11,7 @@ namespace AppServerBridge
     [ComVisibleAttribute(true)]
     public interface IAppServerWrapper
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
@@ -296,8 +296,8 @@ namespace AppServerBridge
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -387,7 +387,7 @@ namespace AppServerBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -396,16 +396,16 @@ namespace AppServerBridge
         /// The settings are kept for InicializaServer. The previous channel is aborted, which ends
         /// its session.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
             // The wrapper's Channel is taken as the only reference. A new session starts, because
             // the contract requires a session.
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>
-                                   (valueA, valueB).Channel;
+                                   (host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
