@@ -496,8 +496,7 @@ namespace AppServerBridge
             try
             {
                 object[] vpDataIN = (object[])pDataIN;
-                int response = com.GenerarRMT(vpDataIN);
-                return response;
+                return com.GenerarRMT(vpDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -559,8 +558,7 @@ namespace AppServerBridge
                 // Reconnect, then rerun the same SQL once. The input is cast again because the
                 // first cast's variable is out of scope in this handler.
                 InicializaServer();
-                object[] vPDataIN;
-                vPDataIN = (object[])pDataIN;
+                object[] vPDataIN = (object[])pDataIN;
                 object[] data;
                 int response = com.EjecutarSQL(vPDataIN, out data, out pStError);
                 pDataOUT = data;
