@@ -5,8 +5,8 @@ using Xunit;
 
 namespace AppServerBridge.Tests
 {
-    /// <summary>One test a job, through ComAppServerWrapper against the stand-in.</summary>
-    public class JobTests : StandInTest
+    /// <summary>Each call of the bridge, through ComAppServerWrapper against the stand-in.</summary>
+    public class CallTests : StandInTest
     {
         [Fact]
         public void ProgramLoginGivesTheUserAndASession()

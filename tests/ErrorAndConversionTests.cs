@@ -4,8 +4,8 @@ using Xunit;
 
 namespace AppServerBridge.Tests
 {
-    /// <summary>The rules that the jobs rest on: reconnecting, server errors and variant conversions.</summary>
-    public class RuleTests : StandInTest
+    /// <summary>Reconnecting, server errors and variant conversions.</summary>
+    public class ErrorAndConversionTests : StandInTest
     {
         // Reconnect (InicializaServer) after the server dropped the session; on Mono the lost
         // session shows as a TimeoutException.
